@@ -1,7 +1,8 @@
 using CapCap.Contracts.Model;
 using CapCap.Contracts.Services;
 using System.Net.Http;
-using System.Text.Json;
+using System.Text.Json.Nodes;
+using CapCap.Helpers;
 using Windows.Globalization;
 
 namespace CapCap.Models {
@@ -17,9 +18,19 @@ namespace CapCap.Models {
         }
 
         public async Task<string> TranslateAsync(IHttpClinetService httpClientService, string originalText, object extraData) {
-            await Task.CompletedTask;
+            if (string.IsNullOrEmpty(originalText)) return string.Empty;
 
-            return originalText;
+            var request = new HttpRequestMessage(HttpMethod.Get,
+                $"{s_baseUri}&sl={SourceLanguage.LanguageTag}&tl={TargetLanguage.LanguageTag}&q={Uri.EscapeDataString(originalText)}");
+            using var response = (await httpClientService.SendAsync(request)).EnsureSuccessStatusCode();
+            var responseContent = await response.Content.ReadAsStringAsync();
+
+            // The answer's first element lists the translated segments; each segment starts with its piece of the translation.
+            try {
+                return string.Concat(JsonNode.Parse(responseContent)![0]!.AsArray().Select(segment => (string?)segment![0]));
+            } catch (Exception) {
+                throw new HttpResponseException(responseContent, "Unable to parse response body.\n" + responseContent);
+            }
         }
     }
 }

@@ -116,6 +116,8 @@ public class HttpPostTranslator : ICloudTranslator
             HttpQueryValueKind.SourceLanguage => SourceLanguage.LanguageTag,
             HttpQueryValueKind.TargetLanguage => TargetLanguage.LanguageTag,
             HttpQueryValueKind.Text => originalText,
+            HttpQueryValueKind.Number => MyUtility.ConvertObjToDouble(body.Value),
+            HttpQueryValueKind.Boolean => MyUtility.ConvertObjToBoolean(body.Value),
             HttpQueryValueKind.Array => CreateJsonArray(bodies, nextIndex, Convert.ToInt32(body.Value),originalText,out nextIndex),
             HttpQueryValueKind.Object => CreateJsonObject(bodies, nextIndex, Convert.ToInt32(body.Value),originalText,out nextIndex),
             _ => body.Value
@@ -178,7 +180,7 @@ public class HttpPostTranslator : ICloudTranslator
         }
         else if (reqeustConfig.ContentType == HttpContentType.APPLICATION_FORM)
         {
-            var split = "?";
+            var split = string.Empty;
             foreach (var body in reqeustConfig.Bodies)
             {
                 content.Append(split).Append(body.Key).Append('=').Append(Uri.EscapeDataString(GetHttpQueryValue(body, originalText).ToString()));

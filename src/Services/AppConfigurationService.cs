@@ -225,6 +225,7 @@ public class AppConfigurationService : ObservableObject, IAppConfigurationServic
 
         HotkeyConfigs.TryAdd(HotkeyCommand.NewCaption.ToString(), new HotkeyConfig(HotkeyCommand.NewCaption, "Ctrl+Alt+N", false, true));
         HotkeyConfigs.TryAdd(HotkeyCommand.Reload.ToString(), new HotkeyConfig(HotkeyCommand.Reload, "Ctrl+Alt+R", false, true));
+        HotkeyConfigs.TryAdd(HotkeyCommand.IgnoreRepeat.ToString(), new HotkeyConfig(HotkeyCommand.IgnoreRepeat, "Ctrl+Alt+I", false, true));
         HotkeyConfigs.TryAdd(HotkeyCommand.HideCaption.ToString(), new HotkeyConfig(HotkeyCommand.HideCaption, "Ctrl+Alt+D", false, true));
     }
 

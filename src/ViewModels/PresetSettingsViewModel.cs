@@ -6,13 +6,11 @@
  * font size and cultures into the bound properties and records it as the edited preset, and later
  * changes to those properties are written back into that preset's settings.
  */
-using CapCap.CaptionApi;
 using CapCap.Contracts.Services;
 using CapCap.Contracts.ViewModels;
 using CapCap.Enums;
 using CapCap.Helpers;
 using CapCap.Models;
-using CapCap.Validations;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using System;

@@ -1,0 +1,8 @@
+namespace CapCap.Contracts.Activation;
+
+public interface IActivationHandler
+{
+    bool CanHandle();
+
+    Task HandleAsync();
+}

@@ -1,0 +1,10 @@
+namespace CapCap.Contracts.Services;
+
+public interface IClipboardService
+{
+    event EventHandler? ContentChanged;
+
+    Task StartupAsync();
+
+    Task StopAsync();
+}

@@ -1,0 +1,6 @@
+namespace CapCap.Contracts.Services;
+
+public interface IHttpClinetService
+{
+    Task<HttpResponseMessage> SendAsync(HttpRequestMessage request);
+}

@@ -1,0 +1,6 @@
+namespace CapCap.Contracts.Services;
+
+public interface INotifyIconService
+{
+    Action? Exit { get; set; }
+}

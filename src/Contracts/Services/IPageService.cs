@@ -1,0 +1,10 @@
+using System.Windows.Controls;
+
+namespace CapCap.Contracts.Services;
+
+public interface IPageService
+{
+    Type GetPageType(string key);
+
+    Page? GetPage(string key);
+}

@@ -1,0 +1,10 @@
+using System.Windows.Controls;
+
+namespace CapCap.Contracts.Views;
+
+public interface IShellDialogWindow
+{
+    Frame GetDialogFrame();
+
+    bool? ShowDialog();
+}

@@ -1,0 +1,11 @@
+namespace CapCap.Models;
+
+public enum AnchorStyles
+{
+    None,
+    Top,
+    Bottom,
+    Left,
+    Right,
+    Auto,
+}

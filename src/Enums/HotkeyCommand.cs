@@ -1,0 +1,10 @@
+namespace CapCap.Enums;
+
+public enum HotkeyCommand
+{
+    None,
+    NewCaption,
+    Reload,
+    IgnoreRepeat,
+    HideCaption,
+}

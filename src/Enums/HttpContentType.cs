@@ -1,0 +1,7 @@
+namespace CapCap.Enums;
+
+public enum HttpContentType
+{
+    APPLICATION_JSON,
+    APPLICATION_FORM,
+}

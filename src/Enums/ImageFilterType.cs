@@ -1,0 +1,7 @@
+namespace CapCap.Enums;
+
+public enum ImageFilterType
+{
+    None,
+    Basic,
+}

@@ -1,0 +1,13 @@
+namespace CapCap.Enums;
+
+public enum ImageProcessingOperation
+{
+    None,
+    GrayScaleConversion,
+    ContrastEnhacement,
+    GammaCorrection,
+    ColorInversion,
+    Dilation,
+    BinarizationOtsu,
+    ResizingBicubic,
+}

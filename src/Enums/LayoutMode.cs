@@ -1,0 +1,9 @@
+namespace CapCap.Enums;
+
+public enum LayoutMode
+{
+    Text,
+    Item,
+    Manual,
+    TextOnly,
+}

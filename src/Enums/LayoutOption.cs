@@ -1,0 +1,9 @@
+namespace CapCap.Enums;
+
+[Flags]
+public enum LayoutOption
+{
+    None = 0,
+    ParagraphDistance = 1,
+    InsertBlank = 2,
+}

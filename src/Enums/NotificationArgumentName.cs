@@ -1,0 +1,8 @@
+namespace CapCap.Enums;
+
+public enum NotificationArgumentName
+{
+    MessageBody,
+    MessageCaption,
+    RequestOpenSettings,
+}

@@ -1,0 +1,8 @@
+namespace CapCap.Enums;
+
+public enum ScreenshotMode
+{
+    OneShot,
+    Repeat,
+    Overlap,
+}

@@ -1,0 +1,8 @@
+namespace CapCap.Enums;
+
+public enum TranslatorType
+{
+    Default,
+    HttpPost,
+    Clipboard,
+}

@@ -1,0 +1,63 @@
+using CapCap.Contracts.Services;
+using CapCap.Helpers;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace CapCap.Tests;
+
+/// <summary>
+/// Saving the settings: WritableOptions as ConfigureWritable registers it over a JSON file in the
+/// application directory.
+/// </summary>
+public class WritableOptionsTests : IDisposable
+{
+    public class Section
+    {
+        public long DefaultPresetID { get; set; }
+        public string Name { get; set; } = string.Empty;
+    }
+
+    private readonly string _fileName = $"writable-{Guid.NewGuid():N}.json";
+    private string FilePath => Path.Combine(AppContext.BaseDirectory, _fileName);
+
+    public void Dispose() => File.Delete(FilePath);
+
+    private IWritableOptions<Section> Options(string sectionName)
+    {
+        File.WriteAllText(FilePath, """{ "Other": { "Keep": "as read" }, "AppConfig": { "DefaultPresetID": 1, "Name": "old" } }""");
+        var configuration = new ConfigurationBuilder().SetBasePath(AppContext.BaseDirectory).AddJsonFile(_fileName).Build();
+        var services = new ServiceCollection();
+        services.AddSingleton<IConfiguration>(configuration);
+        services.ConfigureWritable<Section>(configuration.GetSection(sectionName), _fileName);
+        return services.BuildServiceProvider().GetRequiredService<IWritableOptions<Section>>();
+    }
+
+    [Fact]
+    public async Task UpdateRewritesOnlyItsSectionAndIsReadBack()
+    {
+        var options = Options("AppConfig");
+        var read = options.Value;
+        Assert.Equal(1, read.DefaultPresetID);
+
+        await options.UpdateAsync(section => { section.DefaultPresetID = 42; section.Name = "新しい"; });
+
+        var written = File.ReadAllText(FilePath);
+        Assert.Contains("\"Keep\": \"as read\"", written);
+        Assert.Contains("\"Name\": \"新しい\"", written);
+        Assert.Equal(42, new ConfigurationBuilder().AddJsonFile(FilePath).Build().GetValue<long>("AppConfig:DefaultPresetID"));
+        // The options monitor binds the rewritten file anew.
+        Assert.NotSame(read, options.Value);
+        Assert.Equal(42, options.Value.DefaultPresetID);
+    }
+
+    [Fact]
+    public async Task AMissingSectionThrowsAndLeavesTheFile()
+    {
+        var options = Options("Missing");
+        var before = File.ReadAllText(FilePath);
+
+        await Assert.ThrowsAsync<ArgumentException>(() => options.UpdateAsync(section => section.Name = "changed"));
+
+        Assert.Equal(before, File.ReadAllText(FilePath));
+    }
+}
