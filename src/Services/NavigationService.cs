@@ -43,10 +43,10 @@ public class NavigationService : INavigationService
 
     public void GoBack()
     {
-        if (CanGoBack)
+        if (_frame is { CanGoBack: true } frame)
         {
-            var vmBeforeNavigation = _frame!.GetDataContext();
-            _frame.GoBack();
+            var vmBeforeNavigation = frame.GetDataContext();
+            frame.GoBack();
             if (vmBeforeNavigation is INavigationAware navigationAware)
             {
                 navigationAware.OnNavigatedFrom();
