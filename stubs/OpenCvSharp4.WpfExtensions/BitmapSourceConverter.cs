@@ -30,8 +30,8 @@ public static class BitmapSourceConverter
             4 => PixelFormats.Bgr32,
             _ => throw new ArgumentException($"{mat.Channels()} channels are not supported."),
         };
-        using var continuous = mat.Clone();
-        return BitmapSource.Create(continuous.Width, continuous.Height, 96, 96, format, null,
-            continuous.Data, (int)(continuous.Step() * continuous.Rows), (int)continuous.Step());
+        // Step is the distance between rows, so a Mat that is part of a larger one is read row by row as well.
+        return BitmapSource.Create(mat.Width, mat.Height, 96, 96, format, null,
+            mat.Data, (int)(mat.Step() * mat.Rows), (int)mat.Step());
     }
 }
