@@ -23,7 +23,6 @@ public class HotKeyBox : TextBox
     public HotKeyBox()
     {
         IsReadOnly = true;
-        IsReadOnlyCaretVisible = false;
     }
 
     protected override void OnPreviewKeyDown(KeyEventArgs e)
