@@ -21,9 +21,11 @@ public partial class App : Application
 
     private async void OnStartup(object sender, StartupEventArgs e)
     {
-        // The content root holds appsettings.json, where WritableOptions writes it back.
+        // The content root holds appsettings.json, where WritableOptions writes it back, and
+        // samples.json, whose sample presets are never written.
         _host = Host.CreateDefaultBuilder(e.Args)
             .UseContentRoot(AppContext.BaseDirectory)
+            .ConfigureAppConfiguration(config => config.AddJsonFile("samples.json"))
             .ConfigureServices((context, services) => ConfigureServices(context.Configuration, services))
             .Build();
 

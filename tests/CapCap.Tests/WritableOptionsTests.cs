@@ -17,6 +17,21 @@ public class WritableOptionsTests : IDisposable
         public string Name { get; set; } = string.Empty;
     }
 
+    public class Presets
+    {
+        public Dictionary<string, Config> CaptionConfigs { get; set; } = new();
+    }
+
+    public class Config
+    {
+        public Preset Preset { get; set; } = new();
+    }
+
+    public class Preset
+    {
+        public long Id { get; set; }
+    }
+
     private readonly string _fileName = $"writable-{Guid.NewGuid():N}.json";
     private string FilePath => Path.Combine(AppContext.BaseDirectory, _fileName);
 
@@ -48,6 +63,27 @@ public class WritableOptionsTests : IDisposable
         // The options monitor binds the rewritten file anew.
         Assert.NotSame(read, options.Value);
         Assert.Equal(42, options.Value.DefaultPresetID);
+    }
+
+    [Fact]
+    public async Task TheShippedSamplesStayAfterASave()
+    {
+        // The shipped files, layered as the host reads them: the samples stand in samples.json,
+        // which is never written, and a save writes only the presets above the sample IDs.
+        File.Copy(Path.Combine(AppContext.BaseDirectory, "appsettings.json"), FilePath);
+        var configuration = new ConfigurationBuilder().SetBasePath(AppContext.BaseDirectory)
+            .AddJsonFile(_fileName).AddJsonFile("samples.json").Build();
+        var services = new ServiceCollection();
+        services.AddSingleton<IConfiguration>(configuration);
+        services.ConfigureWritable<Presets>(configuration.GetSection("AppConfig"), _fileName);
+        var options = services.BuildServiceProvider().GetRequiredService<IWritableOptions<Presets>>();
+        Assert.Equal(["1", "2"], options.Value.CaptionConfigs.Keys.Order());
+
+        await options.UpdateAsync(section => section.CaptionConfigs = new() { ["11"] = new() { Preset = new() { Id = 11 } } });
+
+        Assert.DoesNotContain("Sample", File.ReadAllText(FilePath));
+        Assert.Equal(["1", "11", "2"], options.Value.CaptionConfigs.Keys.Order());
+        Assert.Equal(11, options.Value.CaptionConfigs["11"].Preset.Id);
     }
 
     [Fact]
