@@ -27,6 +27,8 @@ public class HotkeyManager
 
     public static void SetRegisterGlobalHotkey(DependencyObject d, bool value) => d.SetValue(RegisterGlobalHotkeyProperty, value);
 
+    private static readonly Dictionary<string, List<KeyBinding>> s_globalBindings = new();
+
     private readonly HwndSource _source;
     private readonly Dictionary<string, (int Id, EventHandler<HotkeyEventArgs> Handler)> _hotkeys = new();
     private int _lastId;
@@ -79,21 +81,31 @@ public class HotkeyManager
     {
         if (d is not KeyBinding binding || binding.Gesture is not KeyGesture gesture) { return; }
 
-        // The gesture names the registration, so a later binding of the same gesture takes it over.
+        // The gesture names the registration. Every binding of it answers: the first registers it,
+        // and it is unregistered when the last one is removed.
         var name = new KeyGestureConverter().ConvertToString(gesture)!;
         if ((bool)e.NewValue)
         {
-            Current.AddOrReplace(name, gesture, (s, args) =>
+            if (!s_globalBindings.TryGetValue(name, out var bindings))
             {
-                if (binding.Command?.CanExecute(binding.CommandParameter) == true)
+                s_globalBindings[name] = bindings = new();
+                Current.AddOrReplace(name, gesture, (s, args) =>
                 {
-                    binding.Command.Execute(binding.CommandParameter);
-                    args.Handled = true;
-                }
-            });
+                    foreach (var each in bindings.ToList())
+                    {
+                        if (each.Command?.CanExecute(each.CommandParameter) == true)
+                        {
+                            each.Command.Execute(each.CommandParameter);
+                            args.Handled = true;
+                        }
+                    }
+                });
+            }
+            bindings.Add(binding);
         }
-        else
+        else if (s_globalBindings.TryGetValue(name, out var bindings) && bindings.Remove(binding) && bindings.Count == 0)
         {
+            _ = s_globalBindings.Remove(name);
             _ = Current.Remove(name);
         }
     }
