@@ -40,11 +40,15 @@ public class WritableOptionsTests : IDisposable
     private IWritableOptions<Section> Options(string sectionName)
     {
         File.WriteAllText(FilePath, """{ "Other": { "Keep": "as read" }, "AppConfig": { "DefaultPresetID": 1, "Name": "old" } }""");
-        var configuration = new ConfigurationBuilder().SetBasePath(AppContext.BaseDirectory).AddJsonFile(_fileName).Build();
+        return Writable<Section>(new ConfigurationBuilder().SetBasePath(AppContext.BaseDirectory).AddJsonFile(_fileName).Build(), sectionName);
+    }
+
+    private IWritableOptions<T> Writable<T>(IConfigurationRoot configuration, string sectionName) where T : class, new()
+    {
         var services = new ServiceCollection();
         services.AddSingleton<IConfiguration>(configuration);
-        services.ConfigureWritable<Section>(configuration.GetSection(sectionName), _fileName);
-        return services.BuildServiceProvider().GetRequiredService<IWritableOptions<Section>>();
+        services.ConfigureWritable<T>(configuration.GetSection(sectionName), _fileName);
+        return services.BuildServiceProvider().GetRequiredService<IWritableOptions<T>>();
     }
 
     [Fact]
@@ -71,12 +75,8 @@ public class WritableOptionsTests : IDisposable
         // The shipped files, layered as the host reads them: the samples stand in samples.json,
         // which is never written, and a save writes only the presets above the sample IDs.
         File.Copy(Path.Combine(AppContext.BaseDirectory, "appsettings.json"), FilePath);
-        var configuration = new ConfigurationBuilder().SetBasePath(AppContext.BaseDirectory)
-            .AddJsonFile(_fileName).AddJsonFile("samples.json").Build();
-        var services = new ServiceCollection();
-        services.AddSingleton<IConfiguration>(configuration);
-        services.ConfigureWritable<Presets>(configuration.GetSection("AppConfig"), _fileName);
-        var options = services.BuildServiceProvider().GetRequiredService<IWritableOptions<Presets>>();
+        var options = Writable<Presets>(new ConfigurationBuilder().SetBasePath(AppContext.BaseDirectory)
+            .AddJsonFile(_fileName).AddJsonFile("samples.json").Build(), "AppConfig");
         Assert.Equal(["1", "2"], options.Value.CaptionConfigs.Keys.Order());
 
         await options.UpdateAsync(section => section.CaptionConfigs = new() { ["11"] = new() { Preset = new() { Id = 11 } } });
