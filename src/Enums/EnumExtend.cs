@@ -47,8 +47,8 @@ public static class EnumExtend
     {
         return mode switch
         {
-            LayoutMode.TextOnly => "Item",
-            LayoutMode.Item => "Text",
+            LayoutMode.TextOnly => "Text",
+            LayoutMode.Item => "Item",
             _ => throw new NotSupportedException(),
         };
     }

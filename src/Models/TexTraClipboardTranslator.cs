@@ -98,14 +98,14 @@ namespace CapCap.Models
                 return;
             }
             s_isStarted = true;
+            s_clipboardService = clipboardService;
+            s_idSource = 0;
+            s_responseDict = new ConcurrentDictionary<string, BlockingCollection<JsonNode>>();
+            s_requestsToClipboard = new BlockingCollection<string>();
+            s_responseFromClipboard = new BlockingCollection<JsonNode>();
+            s_cancellationTokenSource = new CancellationTokenSource();
             STATask.Run(() =>
             {
-                s_clipboardService = clipboardService;
-                s_idSource = 0;
-                s_responseDict = new ConcurrentDictionary<string, BlockingCollection<JsonNode>>();
-                s_requestsToClipboard = new BlockingCollection<string>();
-                s_responseFromClipboard = new BlockingCollection<JsonNode>();
-                s_cancellationTokenSource = new CancellationTokenSource();
                 try
                 {
                     while (true)
@@ -126,6 +126,7 @@ namespace CapCap.Models
         public static void ClipboardTaskStop()
         {
             s_isStarted = false;
+            UnsubscribeClipboardEvent();
             s_clipboardService = null;
             foreach (var collection in s_responseDict)
             {
@@ -148,6 +149,7 @@ namespace CapCap.Models
             catch (COMException) // Called from somewhere other than Dispatcher
             {
             }
+            UnsubscribeClipboardEvent(); // Drop the handler left by a request that got no response
             SubscribeClipboardEvent();
         }
 

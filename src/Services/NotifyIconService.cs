@@ -2,7 +2,8 @@
  * Puts the app's icon in the notification area with a menu for settings, keybindings, help and
  * exit. A left click or the global NewCaption hotkey opens a caption window. Two configuration
  * property changes are watched: one toggles the settings menus, the other re-registers the hotkey.
- * The owner supplies Exit, and Dispose releases the menus, the icon and the subscriptions.
+ * The owner supplies Exit, and Dispose releases the menus, the icon, the hotkey and the
+ * subscriptions.
  */
 using CapCap.Contracts.Services;
 using CapCap.Enums;
@@ -167,7 +168,7 @@ public class NotifyIconService : INotifyIconService, IDisposable
         try
         {
             // UseShellExecute opens the file with the system's default handler for .html files.
-            Process process = new()
+            using Process process = new()
             {
                 StartInfo = { UseShellExecute = true, FileName = "Manual.html" },
             };
@@ -203,5 +204,6 @@ public class NotifyIconService : INotifyIconService, IDisposable
 
         _appConfigurationService.PropertyChanged -= HotkeyConfigs_PropertyChanged!;
         _appConfigurationService.PropertyChanged -= CanExecuteSettings_PropertyChanged!;
+        _ = HotkeyManager.Current.Remove(HotkeyCommand.NewCaption.ToString());
     }
 }

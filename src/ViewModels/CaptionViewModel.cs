@@ -286,7 +286,8 @@ public partial class CaptionViewModel : ObservableObject
     private void AppConfigurationService_PropertyChanged(object? sender, PropertyChangedEventArgs e)
     {
         if (e.PropertyName == "LastUpdate"
-            && _appConfigurationService.CaptionConfigs.TryGetValue(this.Preset!.Id, out var presetConfig))
+            && this.Preset is not null
+            && _appConfigurationService.CaptionConfigs.TryGetValue(this.Preset.Id, out var presetConfig))
         {
             this.Preset = presetConfig.Preset!;
         }
@@ -433,7 +434,7 @@ public partial class CaptionViewModel : ObservableObject
     {
         if (this.SetupCaptureArea())
         {
-            _textRecognizer!.RecognizedText =  string.Empty;
+            _textRecognizer?.RecognizedText =  string.Empty;
             _isFirstCapture = true;
             this.CaptionReloadAsync();
         }
@@ -614,8 +615,10 @@ public partial class CaptionViewModel : ObservableObject
     [RelayCommand]
     private void CaptionClear()
     {
-        (_textRecognizer!.RecognizedText, this.OriginalText) = (string.Empty, string.Empty);
-        (_translatorClient!.TranslatedText, this.TranslatedText) = (string.Empty, string.Empty);
+        _textRecognizer?.RecognizedText = string.Empty;
+        this.OriginalText = string.Empty;
+        _translatorClient?.TranslatedText = string.Empty;
+        this.TranslatedText = string.Empty;
         this.DisplayText = string.Empty;
         _backlogIndex = 0;
     }
@@ -630,7 +633,7 @@ public partial class CaptionViewModel : ObservableObject
             if (this.Preset?.Id != lastEditedPresetId)
             {
                 // キャプションウィンドウを編集時用のプリセットに切り替える
-                _textRecognizer!.RecognizedText = string.Empty;
+                _textRecognizer?.RecognizedText = string.Empty;
                 this.CaptionReloadAsync();
             }
             this.Preset = _appConfigurationService.CaptionConfigs[lastEditedPresetId].Preset;

@@ -81,7 +81,8 @@ public partial class ImageParameterViewModel : ObservableObject, INavigationAwar
     private async void UpdateTimer_Elapsed(object? sender, ElapsedEventArgs e)
     {
         _updateTimer.Elapsed -= UpdateTimer_Elapsed;
-        await UpdateAsync();
+        // On the UI thread, so that it never uses the image processor together with a capture
+        await Application.Current.Dispatcher.Invoke(UpdateAsync);
     }
 
     [RelayCommand]
@@ -126,7 +127,10 @@ public partial class ImageParameterViewModel : ObservableObject, INavigationAwar
             AfterImage = ImageProcessor.AfterImage;
             (ImageMaxWidth, ImageMaxHeight) = (AfterImage.Width, AfterImage.Height);
 
-            await TextRecognizer.RecognizeAsync(await AfterImage.ToSoftwareBitmapAsync(), _mode, _option);
+            if (TextRecognizer is not null)
+            {
+                await TextRecognizer.RecognizeAsync(await AfterImage.ToSoftwareBitmapAsync(), _mode, _option);
+            }
         }
     }
 
