@@ -166,9 +166,8 @@ public class HttpPostTranslator : ICloudTranslator
     {
         if (extraData == null) return string.Empty;
         if (string.IsNullOrEmpty(originalText)) return string.Empty;
-        if (extraData is not HttpPostConfiguration) return string.Empty;
+        if (extraData is not HttpPostConfiguration extraConfig) return string.Empty;
 
-        var extraConfig = (HttpPostConfiguration)extraData;
         var reqeustConfig = extraConfig.RequestConfiguration;
         var content = new StringBuilder();
         //construct content.

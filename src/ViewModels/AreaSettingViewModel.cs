@@ -24,7 +24,7 @@ namespace CapCap.ViewModels
 
         private static Point MouseEventArgsToPoint(MouseEventArgs mouseEventArgs)
         {
-            if (((RoutedEventArgs)mouseEventArgs).Source is FrameworkElement source)
+            if (mouseEventArgs.Source is FrameworkElement source)
             {
                 return mouseEventArgs.GetPosition(source);
             }
@@ -59,7 +59,7 @@ namespace CapCap.ViewModels
         [RelayCommand]
         private void SetupStart(MouseEventArgs mouseEventArgs)
         {
-            if(((RoutedEventArgs)mouseEventArgs).Source is FrameworkElement source){
+            if(mouseEventArgs.Source is FrameworkElement source){
                 source.CaptureMouse();
                 _beginPoint = MouseEventArgsToPoint(mouseEventArgs);
                 _isInSetup = true;
@@ -78,7 +78,7 @@ namespace CapCap.ViewModels
         private void SetupEnd(MouseEventArgs mouseEventArgs)
         {
             if (!_isInSetup) return;
-            if (((RoutedEventArgs)mouseEventArgs).Source is FrameworkElement source)
+            if (mouseEventArgs.Source is FrameworkElement source)
             {
                 source.ReleaseMouseCapture();
                 _isInSetup = false;

@@ -182,9 +182,8 @@ public partial class PresetSettingsViewModel : ObservableObject, INavigationAwar
     {
         // Only a long parameter changes the selection, and an ID that matches no preset sets it to
         // null.
-        if (parameter is long)
+        if (parameter is long id)
         {
-            var id = (long)parameter;
             SelectedPreset = Presets.Where(preset => preset?.Id == id).FirstOrDefault();
         }
     }

@@ -19,7 +19,7 @@ public class ShellViewModel : ObservableObject
     private RelayCommand? _unloadedCommand;
 
     public RelayCommand GoBackCommand => _goBackCommand
-        ?? (_goBackCommand = new RelayCommand(OnGoBack, CanGoBack)!);
+        ?? (_goBackCommand = new RelayCommand(OnGoBack, CanGoBack));
     public ICommand LoadedCommand => _loadedCommand
         ?? (_loadedCommand = new RelayCommand(OnLoaded));
     public ICommand UnloadedCommand => _unloadedCommand
