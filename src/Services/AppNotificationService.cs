@@ -56,10 +56,7 @@ public class AppNotificationService : IAppNotificationService
             // the settings dialog.
             if (args.Contains(nameof(NotificationArgumentName.RequestOpenSettings)))
             {
-                if (_appConfigurationService.OpenInDialog(null, true) is true)
-                {
-                    _ = Task.CompletedTask;
-                }
+                _ = _appConfigurationService.OpenInDialog(null, true);
             }
         });
     }

@@ -149,18 +149,12 @@ public class NotifyIconService : INotifyIconService, IDisposable
 
     private void Settings_Click(object? sender, EventArgs e)
     {
-        if (_appConfigurationService.OpenInDialog(null, true) is true)
-        {
-            _ = Task.CompletedTask;
-        }
+        _ = _appConfigurationService.OpenInDialog(null, true);
     }
 
     private void Keybindings_Click(object? sender, EventArgs e)
     {
-        if (_appConfigurationService.OpenInKeyBindings(null) is true)
-        {
-            _ = Task.CompletedTask;
-        }
+        _ = _appConfigurationService.OpenInKeyBindings(null);
     }
 
     private void Help_Click_Html(object? sender, EventArgs e)
@@ -175,13 +169,11 @@ public class NotifyIconService : INotifyIconService, IDisposable
             _ = process.Start();
         }
         catch (Exception) { }
-        _ = Task.CompletedTask;
     }
 
     private void Help_Click_WebView2(object? sender, EventArgs e)
     {
         ((CapCap.Views.HelpWindow)_serviceProvider.GetService(typeof(CapCap.Views.HelpWindow))!).Show();
-        _ = Task.CompletedTask;
     }
 
     public void Dispose()

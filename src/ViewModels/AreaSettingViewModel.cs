@@ -84,8 +84,7 @@ namespace CapCap.ViewModels
                 _isInSetup = false;
                 var screenPoint = source.PointToScreen(new Point(AreaLeft, AreaTop));
                 Area = new Rect(_origin.X + AreaLeft, _origin.Y + AreaTop, AreaWidth, AreaHeight);
-                DpiScale GetDpiScale() => VisualTreeHelper.GetDpi(source);
-                var dpi = GetDpiScale();
+                var dpi = VisualTreeHelper.GetDpi(source);
                 ScreenArea = new Rect(screenPoint.X, screenPoint.Y, Area.Width * dpi.DpiScaleX, Area.Height * dpi.DpiScaleY);
                 SetResult!(true);
             }

@@ -592,7 +592,6 @@ public partial class CaptionViewModel : ObservableObject
         if (source is not null)
         {
             this.CapturedImage = source;
-            await Task.CompletedTask;
         }
 
         this.IsCaptionCollapsed = false;

@@ -49,7 +49,7 @@ public partial class TranslatorConfigurationViewModel : ObservableObject, INavig
             var config = _appConfigurationService.GetHttpPostOrDefault(_presetID);
             if (config is not null)
             {
-	            Config = config ?? new HttpPostConfiguration();
+	            Config = config;
             }
             else
             {
