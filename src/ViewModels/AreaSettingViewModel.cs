@@ -34,12 +34,12 @@ namespace CapCap.ViewModels
         private bool _isInSetup = false;
         private Point _beginPoint;
         private Point _origin;
-        private void SetSetupArea(Point _beginPoint, Point _endPoint)
+        private void SetSetupArea(Point beginPoint, Point endPoint)
         {
-            AreaLeft = Math.Min(_beginPoint.X, _endPoint.X);
-            AreaTop = Math.Min(_beginPoint.Y, _endPoint.Y);
-            AreaWidth = Math.Abs(_beginPoint.X - _endPoint.X);
-            AreaHeight = Math.Abs(_beginPoint.Y - _endPoint.Y);
+            AreaLeft = Math.Min(beginPoint.X, endPoint.X);
+            AreaTop = Math.Min(beginPoint.Y, endPoint.Y);
+            AreaWidth = Math.Abs(beginPoint.X - endPoint.X);
+            AreaHeight = Math.Abs(beginPoint.Y - endPoint.Y);
         }
 
 
@@ -48,9 +48,9 @@ namespace CapCap.ViewModels
         {
             var location = window!.LocationToScreen();
             var screen = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)Math.Round(location.X), (int)Math.Round(location.Y)));
-            var _location = new Point(location.X - screen.WorkingArea.Width / 2, location.Y - screen.WorkingArea.Height / 2);
+            var screenTopLeft = new Point(location.X - screen.WorkingArea.Width / 2, location.Y - screen.WorkingArea.Height / 2);
             var dpi = VisualTreeHelper.GetDpi(window!);
-            window!.LocationFromScreen((int)Math.Round(_location.X), (int)Math.Round(_location.Y));
+            window!.LocationFromScreen((int)Math.Round(screenTopLeft.X), (int)Math.Round(screenTopLeft.Y));
             window!.Width = screen.Bounds.Width / dpi.DpiScaleX;
             window!.Height = screen.Bounds.Height / dpi.DpiScaleY;
             _origin = new Point(window!.Left, window!.Top);
