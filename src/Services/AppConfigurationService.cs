@@ -37,7 +37,7 @@ public class AppConfigurationService : ObservableObject, IAppConfigurationServic
     public long LastEditedPresetID { get; private set; }
 
 	public IDictionary<long, CaptionConfig> CaptionConfigs { get; private set; }
-	public IDictionary<long, CaptionConfig> _captionConfigs;
+	private IDictionary<long, CaptionConfig> _captionConfigs;
 
     public ICollection<long> PresetIDs => _captionConfigs.Keys;
 
@@ -46,7 +46,7 @@ public class AppConfigurationService : ObservableObject, IAppConfigurationServic
         get => hotkeyConfigs;
         private set => SetProperty(ref hotkeyConfigs, value);
     }
-    private Dictionary<string, HotkeyConfig> _hotKeyConfigs { get; set; }
+    private Dictionary<string, HotkeyConfig> _hotKeyConfigs;
     private Dictionary<string, HotkeyConfig> hotkeyConfigs = new Dictionary<string, HotkeyConfig>();
     public AppConfigurationService(
         IDialogManagerService dialogManagerService,
